@@ -1,0 +1,7 @@
+namespace QUALARA.Common.Drivers
+{
+    public static class DriverNames
+    {
+        public const string Byk = "BYK";
+    }
+}
