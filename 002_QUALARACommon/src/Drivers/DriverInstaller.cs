@@ -111,7 +111,7 @@ namespace QUALARA.Common.Drivers
             var fi = new FileInfo(setupFile);
             _detailLogger?.Debug("Setup working directory: " + fi.DirectoryName);
             _detailLogger?.Debug("Setup file name: " + fi.Name);
-            var proc = new Process
+            using var proc = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {

@@ -19,10 +19,12 @@ namespace QUALARA.Common.Util
         public static Version GetVersion()
         {
             var versionString = string.Empty;
-            var query = new ManagementObjectSearcher("SELECT Version FROM Win32_OperatingSystem");
-            foreach (var result in query.Get().Cast<ManagementObject>())
+            using var query = new ManagementObjectSearcher("SELECT Version FROM Win32_OperatingSystem");
+            using var results = query.Get();
+            foreach (var result in results.Cast<ManagementObject>())
             {
                 versionString = result["Version"].ToString();
+                result.Dispose();
                 break;
             }
 
