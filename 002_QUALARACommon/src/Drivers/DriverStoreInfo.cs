@@ -44,9 +44,9 @@ namespace QUALARA.Common.Drivers
         public bool ShouldProcess(Version osVersion)
         {
             var afterFrom = _fromVersion == null || osVersion >= _fromVersion;
-            var beforeFrom = _toVersion == null || osVersion < _toVersion;
+            var beforeTo = _toVersion == null || osVersion < _toVersion;
 
-            return afterFrom && beforeFrom;
+            return afterFrom && beforeTo;
         }
     }
 }
